@@ -124,10 +124,10 @@ namespace REVIT_WPF
             // The cast result is used without a null check. The two members are added in order, so
             // "one object" comes before "all objects".
             PulldownButton pullDownbtn = myPanel.AddItem(rpldata) as PulldownButton;
+            B1Data.SetContextualHelp(contextHelp);
+            B2Data.SetContextualHelp(contextHelp);
             pullDownbtn.AddPushButton(B1Data);
             pullDownbtn.AddPushButton(B2Data);
-
-            B1Data.SetContextualHelp(contextHelp);
 
 
             //About Us
@@ -355,9 +355,10 @@ namespace REVIT_WPF
             RegisterDocument(e.NewActiveView.Document);
 
             if (_mMyForm != null && (e.NewActiveView.Document == null ||
-              e.CurrentActiveView.Document.Title != e.NewActiveView.Document.Title))
+              e.CurrentActiveView?.Document.Title != e.NewActiveView.Document.Title))
             {
-                _mMyForm.Close();
+                // The window may run on its own thread (ShowFormSeparateThread): close it there.
+                _mMyForm.Dispatcher.Invoke(_mMyForm.Close);
             }
 
         }
@@ -372,7 +373,7 @@ namespace REVIT_WPF
                 document.DocumentClosing -= new EventHandler<DocumentClosingEventArgs>(D_DClosing);
                 this.document = null;
                 if (_mMyForm != null)
-                    _mMyForm.Close();
+                    _mMyForm.Dispatcher.Invoke(_mMyForm.Close);
             }
         }
 
@@ -467,12 +468,11 @@ namespace REVIT_WPF
                     new System.Windows.Media.Imaging.BmpBitmapEncoder();
                 enc.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmapImage));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap =
-                    new System.Drawing.Bitmap(outStream);
-
                 // Returns a copy because a GDI+ Bitmap built from a stream needs that stream to
                 // stay open, and this one is disposed when the using block ends.
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap =
+                    new System.Drawing.Bitmap(outStream))
+                    return new System.Drawing.Bitmap(bitmap);
             }
         }
 
@@ -534,7 +534,9 @@ namespace REVIT_WPF
         //call conversions
         private static BitmapSource ScaledIcon(BitmapImage large_icon, int w, int h)
         {
-            return BitmapToBitmapSource(ResizeImage(BitmapImageToBitmap(large_icon), w, h));
+            using (System.Drawing.Bitmap bitmap = BitmapImageToBitmap(large_icon))
+            using (System.Drawing.Bitmap resized = ResizeImage(bitmap, w, h))
+                return BitmapToBitmapSource(resized);
         }
 
 
