@@ -30,7 +30,7 @@ namespace REVIT_WPF
         /// Holds only the most recently opened window. The view and document handlers close this
         /// one, and any window opened earlier is no longer tracked.
         /// </summary>
-        MainWindow _mMyForm = null;
+        MainWindow _mainWindow = null;
         /// <summary>
         /// The document last seen by RegisterDocument. Picks resolve element ids against it, so it
         /// has to match the active document when a pick runs.
@@ -47,7 +47,7 @@ namespace REVIT_WPF
         /// </summary>
         public Result OnStartup(UIControlledApplication a)
         {
-            _mMyForm = null;
+            _mainWindow = null;
             ThisApp = this;
 
             res_mng = new ResourceManager(typeof(Properties.Resources));
@@ -228,7 +228,7 @@ namespace REVIT_WPF
             a.ApplicationClosing += new EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs>(a_ApplicationClosing);
             // The window follows the active document through view activation, so switching
             // projects closes it.
-            a.ViewActivating += new EventHandler<Autodesk.Revit.UI.Events.ViewActivatingEventArgs>(A_VActivating);
+            a.ViewActivating += new EventHandler<Autodesk.Revit.UI.Events.ViewActivatingEventArgs>(a_ViewActivating);
             a.Idling += new EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs>(a_Idling);
 
             return Result.Succeeded;
@@ -250,8 +250,8 @@ namespace REVIT_WPF
             
             EventHandlerWithStringArg eventhandler = new EventHandlerWithStringArg();
             EventHandlerWithWpfArg eventhandlerWpf = new EventHandlerWithWpfArg();
-            _mMyForm = new MainWindow(uiapp, eventhandler, eventhandlerWpf, this.startUrl, apiCall, dlCase, ele, all);
-            _mMyForm.Show();
+            _mainWindow = new MainWindow(uiapp, eventhandler, eventhandlerWpf, this.startUrl, apiCall, dlCase, ele, all);
+            _mainWindow.Show();
             
         }
 
@@ -308,8 +308,8 @@ namespace REVIT_WPF
                 string versionNumber = uiapp.Application.VersionNumber;
                 this.startUrl = Util.CreateURL(action, this.startUrl, versionNumber);
 
-                _mMyForm = new MainWindow(uiapp, eventhandler, eventhandlerWpf, this.startUrl, false, 0, null, false);
-                _mMyForm.Show();
+                _mainWindow = new MainWindow(uiapp, eventhandler, eventhandlerWpf, this.startUrl, false, 0, null, false);
+                _mainWindow.Show();
 
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
@@ -348,32 +348,32 @@ namespace REVIT_WPF
         /// Re-registers on each view activation so the closing handler follows the active document.
         /// The window closes when the new view belongs to a document with a different title.
         /// </summary>
-        public void A_VActivating(object sender, Autodesk.Revit.UI.Events.ViewActivatingEventArgs e)
+        public void a_ViewActivating(object sender, Autodesk.Revit.UI.Events.ViewActivatingEventArgs e)
         {
             // This runs before the window check, so the handler moves to the new document whether
             // or not a window is open.
             RegisterDocument(e.NewActiveView.Document);
 
-            if (_mMyForm != null && (e.NewActiveView.Document == null ||
+            if (_mainWindow != null && (e.NewActiveView.Document == null ||
               e.CurrentActiveView?.Document.Title != e.NewActiveView.Document.Title))
             {
                 // The window may run on its own thread (ShowFormSeparateThread): close it there.
-                _mMyForm.Dispatcher.Invoke(_mMyForm.Close);
+                _mainWindow.Dispatcher.Invoke(_mainWindow.Close);
             }
 
         }
 
         /*Catch document closing eventhandler*/
-        internal void D_DClosing(object sender, DocumentClosingEventArgs e)
+        internal void document_DocumentClosing(object sender, DocumentClosingEventArgs e)
         {
 
             /*Close welcome screen*/
             if (e.Document.Application.Documents.Size == 1)
             {
-                document.DocumentClosing -= new EventHandler<DocumentClosingEventArgs>(D_DClosing);
+                document.DocumentClosing -= new EventHandler<DocumentClosingEventArgs>(document_DocumentClosing);
                 this.document = null;
-                if (_mMyForm != null)
-                    _mMyForm.Dispatcher.Invoke(_mMyForm.Close);
+                if (_mainWindow != null)
+                    _mainWindow.Dispatcher.Invoke(_mainWindow.Close);
             }
         }
 
@@ -384,12 +384,12 @@ namespace REVIT_WPF
             // catch lets registration continue anyway.
             try
             {
-                this.document.DocumentClosing -= new EventHandler<DocumentClosingEventArgs>(D_DClosing);
+                this.document.DocumentClosing -= new EventHandler<DocumentClosingEventArgs>(document_DocumentClosing);
             }
             catch (Exception){}
 
             this.document = document;
-            this.document.DocumentClosing += new EventHandler<DocumentClosingEventArgs>(D_DClosing);
+            this.document.DocumentClosing += new EventHandler<DocumentClosingEventArgs>(document_DocumentClosing);
         }
 
         #region Thread
@@ -414,12 +414,12 @@ namespace REVIT_WPF
                 SynchronizationContext.SetSynchronizationContext(
                   new DispatcherSynchronizationContext(
                     Dispatcher.CurrentDispatcher));
-                _mMyForm = new MainWindow(uiapp, evStr, evWpf, startUrl, true, 0, null, false);
+                _mainWindow = new MainWindow(uiapp, evStr, evWpf, startUrl, true, 0, null, false);
                 // Closing the window stops this thread's dispatcher loop, which lets the thread
                 // end.
-                _mMyForm.Closed += (s, e) =>
+                _mainWindow.Closed += (s, e) =>
                   Dispatcher.CurrentDispatcher.InvokeShutdown();
-                _mMyForm.Show();
+                _mainWindow.Show();
 
                 // Blocks this thread and pumps its messages until InvokeShutdown is called.
                 Dispatcher.Run();
@@ -433,14 +433,14 @@ namespace REVIT_WPF
         }
         #endregion
 
-        public void ShowAMCF(UIApplication uiapp)
+        public void ShowCollection(UIApplication uiapp)
         {
             startUrl = "http://library.example/";
 
             EventHandlerWithStringArg evStr = new EventHandlerWithStringArg();
             EventHandlerWithWpfArg evWpf = new EventHandlerWithWpfArg();
-            _mMyForm = new MainWindow(uiapp, evStr, evWpf, startUrl, false, 0, null, false);
-            _mMyForm.Show();
+            _mainWindow = new MainWindow(uiapp, evStr, evWpf, startUrl, false, 0, null, false);
+            _mainWindow.Show();
         }
 
         #region AppEvents
