@@ -57,7 +57,7 @@ namespace REVIT_WPF
             RibbonPanel myPanel = RibbonPanel(a, "dalvovio");
 
             String applicationPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            string assemblyFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            string assemblyFolder = System.IO.Path.GetDirectoryName(applicationPath);
 
             // All buttons share one help target: help.html in the add-in's assembly folder.
             ContextualHelp contextHelp = new ContextualHelp(ContextualHelpType.Url, assemblyFolder + "/help.html");
@@ -158,11 +158,10 @@ namespace REVIT_WPF
             btnData7.SetContextualHelp(contextHelp);
 
             //Create a Stack
-            IList<RibbonItem> ts =
-               myPanel.AddStackedItems(btnData5, btnData7, btnData6);
+            myPanel.AddStackedItems(btnData5, btnData7, btnData6);
 
 
-            //About Panel
+            //Favourites Panel
             String ribPanel2 = res_mng.GetString("fav");
             RibbonPanel myPanel2 = RibbonPanel(a, ribPanel2);
 
@@ -584,9 +583,6 @@ namespace REVIT_WPF
         /// </summary>
         public Element PickInstance(UIApplication uiapp, String parameter, int funcCase)
         {
-            EventHandlerWithStringArg eventhandler = new EventHandlerWithStringArg();
-            EventHandlerWithWpfArg eventhandlerWpf = new EventHandlerWithWpfArg();
-
             try
             {
                 Reference r = uiapp.ActiveUIDocument.Selection.PickObject
@@ -619,7 +615,6 @@ namespace REVIT_WPF
                         TaskDialog.Show("dalvovio", dDatafound);
                         break;
                     case 3:
-                        alert = res_mng.GetString("simNotFnd");
                         TaskDialog.Show("dalvovio", alert);
                         break;
                     default:
